@@ -225,7 +225,7 @@ public class PlayfabApiCalls : MonoBehaviour
 	public void PlayFabLinkAndroidDeviceID()
 	{
 		LinkAndroidDeviceIDRequest request = new LinkAndroidDeviceIDRequest();
-		request.AndroidDeviceId = SystemInfo.deviceUniqueIdentifier;
+		request.AndroidDeviceId = PlayfabDataStore.advertisingID;
 
 		PlayFabClientAPI.LinkAndroidDeviceID(request, (result) => {
 			Debug.Log(">PLAYFAB: Linked Android Device ID");
@@ -306,7 +306,6 @@ public class PlayfabApiCalls : MonoBehaviour
 			Debug.Log(">PLAYFAB: Get Account Info Failed");
 			Debug.Log(error.ErrorMessage);
 			Debug.Log(error.ErrorDetails);
-			FirePlayFabApiCallSuccessEvent();
 			FirePlayFabApiCallFailEvent();
 		});
 	}
@@ -1064,6 +1063,7 @@ public class PlayfabApiCalls : MonoBehaviour
 		
 		PlayFabClientAPI.UpdatePlayerStatistics(request, result => {
 			Debug.Log ("STATISIC UPDATES FOR TEST ACCOUNT");
+			PlayFabFirstTimeDataSetUpCloudScript();
 
 		}, error => {
 			Debug.Log ("User Data Can’t Updated");

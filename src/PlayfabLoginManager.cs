@@ -160,6 +160,14 @@ public class PlayfabLoginManager : MonoBehaviour
         StartCoroutine(PlayFabLogInProcess());
     }
 
+    /// <summary>
+    /// Loads the avatars of PlayfabDataStore.leaderboardEntryList; call it after PlayFabGetLeaderboard.
+    /// </summary>
+    public void PlayFabConvertURLToSprite()
+    {
+        StartCoroutine(ConvertURLToSprite());
+    }
+
     #endregion
 
     #region IEnumerators
@@ -294,8 +302,7 @@ public class PlayfabLoginManager : MonoBehaviour
             isPlayFabNextCallSuccess = false;
             isPlayFabNextCallFailed = false;
 
-            // titleDataKeys is passed to the user-data call; userDataKeys is not used here.
-            List<string> keys = titleDataKeys;
+            List<string> keys = userDataKeys;
 
             PlayfabApiCalls.instance.PlayFabGetUserData(keys);
 
@@ -393,6 +400,7 @@ public class PlayfabLoginManager : MonoBehaviour
                                             PlayfabApiCalls.instance.PlayFabMembershipGiveInGameCurrencyCloudScript();
                                         }
 
+                                        playfabLoginAttempts = 0;
                                         isFinishedInitializingPlayFab = true;
                                     }
                                     else if (isPlayFabNextCallFailed)
@@ -435,8 +443,6 @@ public class PlayfabLoginManager : MonoBehaviour
                                         PlayfabApiCalls.instance.PlayFabMembershipGiveInGameCurrencyCloudScript();
                                     }
 
-                                    // Only this program path and the non-program path reset the
-                                    // attempt count; the first-time setup path leaves it as is.
                                     playfabLoginAttempts = 0;
                                     isFinishedInitializingPlayFab = true;
                                 }
@@ -771,9 +777,7 @@ public class PlayfabLoginManager : MonoBehaviour
                 {
                     Debug.Log(">PLAYFAB: LinkAndroidDeviceID Pass");
 
-                    // A Google-found account skips the version check and Google-link stage and
-                    // goes straight to loading data.
-                    StartCoroutine(FetchSetData());
+                    StartCoroutine(ContinuePlayFabLogInProcess());
                 }
                 else if (isPlayFabNextCallFailed)
                 {
