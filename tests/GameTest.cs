@@ -46,11 +46,11 @@ public abstract class GameTest
     {
         Engine.Quit();
         PlayFabClientAPI.ForgetAllCredentials();
-        foreach (Type type in typeof(PlayfabDataStore).Assembly.GetTypes())
+        foreach (Type type in Array.FindAll(typeof(PlayfabDataStore).Assembly.GetTypes(), type => type.Namespace == null))
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                if (type.Namespace == null && !field.IsLiteral && !field.IsInitOnly)
+                if (!field.IsLiteral && !field.IsInitOnly)
                 {
                     field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
                 }

@@ -242,7 +242,7 @@ namespace UnityEngine
             }
             foreach (Coroutine coroutine in waiting)
             {
-                if (coroutines.Contains(coroutine) && !coroutine.Step())
+                if (!coroutine.Step())
                 {
                     coroutines.Remove(coroutine);
                 }
