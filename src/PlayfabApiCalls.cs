@@ -81,6 +81,7 @@ public class PlayfabApiCalls : MonoBehaviour
 			Debug.Log ("User Data Can’t Updated");
 			Debug.Log (error.ErrorMessage);
 			Debug.Log (error.ErrorDetails);
+			FirePlayFabApiCallFailEvent ();
 		});
 	}
 
@@ -160,6 +161,7 @@ public class PlayfabApiCalls : MonoBehaviour
 			Debug.Log ("User Data Can’t Updated");
 			Debug.Log (error.ErrorMessage);
 			Debug.Log (error.ErrorDetails);
+			FirePlayFabApiCallFailEvent();
 		});
 	}
 
@@ -704,7 +706,10 @@ public class PlayfabApiCalls : MonoBehaviour
 
 			Debug.Log (result.FunctionResult);
 
-			PlayfabDataStore.isFreeDrawingWin = (bool)result.FunctionResult;
+			if (result.FunctionResult != null)
+			{
+				PlayfabDataStore.isFreeDrawingWin = (bool)result.FunctionResult;
+			}
 
 			FirePlayFabApiCallSuccessEvent ();
 
@@ -781,7 +786,7 @@ public class PlayfabApiCalls : MonoBehaviour
 				Debug.Log("FUNCTION RESULT NULL");
 			}
 			
-			
+			FirePlayFabApiCallSuccessEvent ();
 			
 		}, error => {
 			

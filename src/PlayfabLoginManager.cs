@@ -34,7 +34,8 @@ public class PlayfabLoginManager : MonoBehaviour
     public List<string> userPublisherDataKeys;
 
     /// <summary>
-    /// Counts PlayFabLogInProcess runs; it is reset to zero only on a fully successful login.
+    /// Counts PlayFabLogInProcess runs; it is reset to zero on a fully successful login and when
+    /// the cap stops a failing login, so a later login starts afresh.
     /// </summary>
     private int playfabLoginAttempts;
 
@@ -650,10 +651,12 @@ public class PlayfabLoginManager : MonoBehaviour
 
         Debug.Log("LOGIN ATTEMPTS: " + playfabLoginAttempts);
 
-        // Stopping all coroutines ends earlier runs and the connectivity check, but this run still
-        // continues past here.
+        // Stopping all coroutines ends earlier runs, the connectivity check and this run at its
+        // next yield.
         if (playfabLoginAttempts > 5)
         {
+            playfabLoginAttempts = 0;
+            MessageManager.instance.ShowMessage("UNABLE TO LOG IN - TRY AGAIN LATER");
             StopAllCoroutines();
         }
 

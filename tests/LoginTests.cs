@@ -228,9 +228,13 @@ public class LoginTests : GameTest
         Engine.Frames(60);
         Assert.Equal(5 * 3, failedCalls);
         Assert.False(UI.isConnectivityBoxOpen);
+        Assert.Equal("UNABLE TO LOG IN - TRY AGAIN LATER", MessageManager.instance.message);
 
         Online(true);
         Engine.Frames(60);
         Assert.False(PlayFabClientAPI.IsClientLoggedIn());
+
+        Engine.ApplicationPause(false);
+        Assert.True(Program.RunLogin());
     }
 }
