@@ -221,9 +221,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
         yield return new WaitUntil(() =>
         {
-            bool isTrueConditionsMet = true;
-            // Parsed as success || (failed == true), which is just success || failed.
-            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
         });
 
         if (isPlayFabNextCallSuccess)
@@ -268,8 +266,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
             yield return new WaitUntil(() =>
             {
-                bool isTrueConditionsMet = true;
-                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
             });
 
             // A failed name update only shows a message; loading still continues below.
@@ -292,8 +289,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
         yield return new WaitUntil(() =>
         {
-            bool isTrueConditionsMet = true;
-            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
         });
 
         if (isPlayFabNextCallSuccess)
@@ -309,8 +305,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
             yield return new WaitUntil(() =>
             {
-                bool isTrueConditionsMet = true;
-                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
             });
 
             if (isPlayFabNextCallSuccess)
@@ -326,8 +321,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                 yield return new WaitUntil(() =>
                 {
-                    bool isTrueConditionsMet = true;
-                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                 });
 
                 if (isPlayFabNextCallSuccess)
@@ -346,8 +340,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                         yield return new WaitUntil(() =>
                         {
-                            bool isTrueConditionsMet = true;
-                            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                         });
 
                         if (isPlayFabNextCallSuccess)
@@ -367,8 +360,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                                 yield return new WaitUntil(() =>
                                 {
-                                    bool isTrueConditionsMet = true;
-                                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                                 });
 
                                 if (isPlayFabNextCallSuccess)
@@ -382,8 +374,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                                     yield return new WaitUntil(() =>
                                     {
-                                        bool isTrueConditionsMet = true;
-                                        return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                                        return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                                     });
 
                                     if (isPlayFabNextCallSuccess)
@@ -427,8 +418,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                                 yield return new WaitUntil(() =>
                                 {
-                                    bool isTrueConditionsMet = true;
-                                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                                 });
 
                                 if (isPlayFabNextCallSuccess)
@@ -500,8 +490,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
         yield return new WaitUntil(() =>
         {
-            bool isTrueConditionsMet = true;
-            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
         });
 
         if (isPlayFabNextCallSuccess)
@@ -528,8 +517,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                 yield return new WaitUntil(() =>
                 {
-                    bool isTrueConditionsMet = true;
-                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                 });
 
                 if (isPlayFabNextCallSuccess)
@@ -547,8 +535,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                         yield return new WaitUntil(() =>
                         {
-                            bool isTrueConditionsMet = true;
-                            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                         });
 
                         // Avatar update success or failure both continue to data loading; the
@@ -583,8 +570,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                             yield return new WaitUntil(() =>
                             {
-                                bool isTrueConditionsMet = true;
-                                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                             });
 
                             if (isPlayFabNextCallSuccess)
@@ -598,8 +584,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                                 yield return new WaitUntil(() =>
                                 {
-                                    bool isTrueConditionsMet = true;
-                                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                                 });
 
                                 if (isPlayFabNextCallSuccess)
@@ -677,8 +662,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
         yield return new WaitUntil(() =>
         {
-            bool isTrueConditionsMet = true;
-            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+            return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
         });
 
         if (isPlayFabNextCallSuccess)
@@ -692,8 +676,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
             yield return new WaitUntil(() =>
             {
-                bool isTrueConditionsMet = true;
-                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
             });
 
             if (isPlayFabNextCallSuccess)
@@ -714,8 +697,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                     yield return new WaitUntil(() =>
                     {
-                        bool isTrueConditionsMet = true;
-                        return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                        return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                     });
 
                     if (isPlayFabNextCallSuccess)
@@ -757,8 +739,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
             yield return new WaitUntil(() =>
             {
-                bool isTrueConditionsMet = true;
-                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
             });
 
             if (isPlayFabNextCallSuccess)
@@ -772,8 +753,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                 yield return new WaitUntil(() =>
                 {
-                    bool isTrueConditionsMet = true;
-                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                 });
 
                 if (isPlayFabNextCallSuccess)
@@ -801,8 +781,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                 yield return new WaitUntil(() =>
                 {
-                    bool isTrueConditionsMet = true;
-                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                    return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                 });
 
                 if (isPlayFabNextCallSuccess)
@@ -820,8 +799,7 @@ public class PlayfabLoginManager : MonoBehaviour
 
                     yield return new WaitUntil(() =>
                     {
-                        bool isTrueConditionsMet = true;
-                        return isPlayFabNextCallSuccess || isPlayFabNextCallFailed == isTrueConditionsMet;
+                        return isPlayFabNextCallSuccess || isPlayFabNextCallFailed;
                     });
 
                     if (isPlayFabNextCallSuccess)
