@@ -535,11 +535,11 @@ public class PlayfabApiCalls : MonoBehaviour
 		                                      (result) => {
 			
 			//Determine if PLayBucks member or not... if not, sets these default values
-			UserDataRecord fdff = null;
-			result.Data.TryGetValue(historyUserPublisherDataKey, out fdff);
+			UserDataRecord historyRecord = null;
+			result.Data.TryGetValue(historyUserPublisherDataKey, out historyRecord);
 
 			//If the data is null, Key not found. New user with no history
-			if (fdff == null)
+			if (historyRecord == null)
 			{
 				PlayfabDataStore.isPlayBucksUser = false;
 
@@ -550,7 +550,7 @@ public class PlayfabApiCalls : MonoBehaviour
 				PlayfabDataStore.isPlayBucksUser = true;
 
 				//record history string for later use
-				PlayfabDataStore.historyJson = fdff.Value;
+				PlayfabDataStore.historyJson = historyRecord.Value;
 
 			}
 			foreach (KeyValuePair<string, UserDataRecord> entry in result.Data) {
@@ -1207,11 +1207,11 @@ public class PlayfabApiCalls : MonoBehaviour
 		PlayFabClientAPI.GetUserPublisherData(req, 
 		                                      (result) => {
 			
-			UserDataRecord fdff = null;
-			result.Data.TryGetValue(historyUserPublisherDataKey, out fdff);
+			UserDataRecord historyRecord = null;
+			result.Data.TryGetValue(historyUserPublisherDataKey, out historyRecord);
 
 			//If the data is null, Key not found. New user with no history
-			if (fdff == null)
+			if (historyRecord == null)
 			{
 				PlayfabDataStore.isUserPublisherDataMissing = true;
 				
